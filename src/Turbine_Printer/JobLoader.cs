@@ -58,10 +58,9 @@ namespace Turbine_Printer
             if (ReturnNumericStatusCode(response.StatusCode) == 200)
             {
                 log.DebugFormat("Received JSON response from API: {0}", response.Content);
-                // An empty or "null" body deserializes to null, and the next log line would then
-                // throw.
+                // An empty or "null" body deserializes to null, which FetchJob treats as no job.
                 var jobData = JsonConvert.DeserializeObject<JobData>(response.Content);
-                log.DebugFormat("Job data response deserialized for job identifier: {0}", jobData.identifier);
+                log.DebugFormat("Job data response deserialized for job identifier: {0}", jobData?.identifier);
                 return jobData;
             }
             else

@@ -6,9 +6,10 @@ using System.Web;
 using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Media.Imaging;
-using Turbine_Printer.Models;
+using Models;
 using Turbine_Printer.Properties;
-using Turbine_Printer.Services;
+using Services;
+using IxnoVan;
 using RestSharp;
 using log4net;
 using System.Threading.Tasks;
@@ -58,10 +59,10 @@ namespace Turbine_Printer
         private void StartApp(object state)
         {
             ApiKey = ConfigurationService.MachineToken;
-            log.DebugFormat("API Key present: {0}", ApiKey != null);
+            log.DebugFormat("API Key present: {0}", !string.IsNullOrEmpty(ApiKey));
             SetupFolders();
 
-            if (ApiKey != null)
+            if (!string.IsNullOrEmpty(ApiKey))
             {
                 if (GetMachineStatus())
                 {
@@ -407,6 +408,7 @@ namespace Turbine_Printer
                     await DownloadFileToHotFolder(download_to_path, CurrentJob.artwork_file_path);
                     if (File.Exists(download_to_path))
                     {
+                        new ImageScaler().CalculateArtworkScale(download_to_path, CurrentJob);
                         SetPrintDataDisplay(CurrentJob);
                         CompleteJobLoad();
                     }
