@@ -82,11 +82,20 @@ namespace IxnoVan
                 scale_width_converted_to_bmp, 
                 scale_height_converted_to_bmp);
 
-            // Overwrites the file at the given path with the resized image.
-            resizedImage.Save(networkPathToFile);
-
-            artwork_image.Dispose();
-            resizedImage.Dispose();
+            // Overwrites the file at the given path with the resized image; a web address has no
+            // file to overwrite.
+            try
+            {
+                if (!Uri.IsWellFormedUriString(networkPathToFile, UriKind.Absolute))
+                {
+                    resizedImage.Save(networkPathToFile);
+                }
+            }
+            finally
+            {
+                artwork_image.Dispose();
+                resizedImage.Dispose();
+            }
 
             return printData;
         }
@@ -149,13 +158,15 @@ namespace IxnoVan
             else
             {
                 /* Load image from a Network Drive File */
-                artwork_stream = File.OpenRead(network_path_to_image);
+                // Read whole, so the file is not left open and can be overwritten with the resized image.
+                artwork_stream = new MemoryStream(File.ReadAllBytes(network_path_to_image));
             }
 
             /* 
              * Convert TIFF images to a bitmap, since proceeding with
              * the image format set to TIFF causes an error
              */
+            // The image reads from its stream for as long as it lives, so that stream is left open.
             artwork_image = Image.FromStream(artwork_stream);
 
             // Only the first TIFF frame is kept, re-encoded as BMP.
@@ -168,16 +179,12 @@ namespace IxnoVan
                 var encoder = new BmpBitmapEncoder();
 
                 encoder.Frames.Add(BitmapFrame.Create(tempImage));
-                //Convert the image and put into MemoryStream
-                using (var memoryStream = new MemoryStream())
-                {
-                    encoder.Save(memoryStream);
-                    new Bitmap(memoryStream);
-                    artwork_image = Image.FromStream(memoryStream);
-                }
+                //Convert the image and put into MemoryStream, left open for the new image
+                var memoryStream = new MemoryStream();
+                encoder.Save(memoryStream);
+                artwork_image.Dispose();
+                artwork_image = Image.FromStream(memoryStream);
             }
-
-            artwork_stream.Dispose();
 
             return artwork_image;
         }
@@ -200,11 +207,11 @@ namespace IxnoVan
             // Stays 1 when the image already fits, so artwork is shrunk but never enlarged.
             double scaleMultiplier = 1f;
 
-            var width_diff = max_printable_width_inches - image_width;
-            var height_diff = max_printable_height_inches - image_height;
+            var width_ratio = max_printable_width_inches / image_width;
+            var height_ratio = max_printable_height_inches / image_height;
 
-            //If the difference on the width maximum printable area is at most the difference on the height...
-            if (width_diff <= height_diff)
+            //If the width has to shrink at least as much as the height...
+            if (width_ratio <= height_ratio)
             {
                 if (image_width > max_printable_width_inches)
                 {

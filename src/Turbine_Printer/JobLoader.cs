@@ -20,8 +20,8 @@ namespace Turbine_Printer
             {
                 log.DebugFormat("Received job_data from GetJobData: {0} {1}", job_data.id, job_data.artwork_file_path);
                 // The artwork path may be a URL with a query string, so anything after "?" is cut
-                // off the extension; "art.png?sig=1" gives ".png".
-                var extension = Path.GetExtension(job_data.artwork_file_path).Split('?')[0];
+                // off before the extension is taken; "art.png?v=1.2" gives ".png".
+                var extension = Path.GetExtension(job_data.artwork_file_path.Split('?')[0]);
                 // The local file name is the job identifier plus the artwork extension, so it
                 // follows the identifier rather than the remote file name.
                 var file_name = string.Format("{0}{1}", job_data.identifier, extension);

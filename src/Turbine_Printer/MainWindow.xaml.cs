@@ -245,7 +245,7 @@ namespace Turbine_Printer
 
             if (ReturnNumericStatusCode(response.StatusCode) == 200)
             {
-                MachineName = response.Data.name;
+                MachineName = response.Data?.name;
                 return true;
             }
 
@@ -337,7 +337,7 @@ namespace Turbine_Printer
 
                 IRestResponse<EmployeeLogin> response = client.Execute<EmployeeLogin>(request);
 
-                if (ReturnNumericStatusCode(response.StatusCode) == 200 && response.Data.employee_id > 0)
+                if (ReturnNumericStatusCode(response.StatusCode) == 200 && response.Data?.employee_id > 0)
                 {
                     OperatorName = response.Data.employee_name;
                     OperatorId = response.Data.employee_id;
@@ -400,12 +400,19 @@ namespace Turbine_Printer
                 log.DebugFormat("Job id is not null and job ready.");
                 DisableJobEntry();
                 CurrentJob = GetJobDataJson(clean_job_id);
+                Job loading_job = CurrentJob;
                 if (CurrentJob != null)
                 {
                     string artwork_file_path_without_query_string = CurrentJob.artwork_file_path.Split('?')[0];
                     string download_to_path = $@"{ConfigurationService.PrinterHotFolderPath}\{CurrentJob.file_name}";
                     log.DebugFormat("Job loaded, artwork file path: {0}", artwork_file_path_without_query_string);
                     await DownloadFileToHotFolder(download_to_path, CurrentJob.artwork_file_path);
+                    // The job timer may have failed this job during the download, and another scan
+                    // may have started a new one; this load is then over.
+                    if (CurrentJob != loading_job)
+                    {
+                        return;
+                    }
                     if (File.Exists(download_to_path))
                     {
                         new ImageScaler().CalculateArtworkScale(download_to_path, CurrentJob);
