@@ -44,9 +44,7 @@ namespace Services
         /// </summary>
         private static string ReadSetting(string key) {
             try {
-                var appSettings = System.Configuration.ConfigurationManager.AppSettings;
-                string result = appSettings[key] ?? "";
-                return result;
+                return System.Configuration.ConfigurationManager.AppSettings[key] ?? "";
             } catch {
                 return "";
             }

@@ -34,7 +34,7 @@ namespace Turbine_Printer
         private Job CurrentJob { get; set; }
 
         bool JobReady = true;
-        string printer_hot_folder_path = $"{ConfigurationService.PrinterHotFolderPath}";
+        string printer_hot_folder_path = ConfigurationService.PrinterHotFolderPath;
 
         public MainWindow()
         {
@@ -441,13 +441,12 @@ namespace Turbine_Printer
         private bool GetRelatedArxFile(string file_name)
         {
             
-            string formatted_file_name = string.Format("{0}", file_name);
-            string location_to_find_arx = string.Format(@"{0}\{1}", ConfigurationService.NasLookupPath, formatted_file_name);
-            log.DebugFormat("Looking for arx file to attach to art: {0}", formatted_file_name);
+            string location_to_find_arx = string.Format(@"{0}\{1}", ConfigurationService.NasLookupPath, file_name);
+            log.DebugFormat("Looking for arx file to attach to art: {0}", file_name);
             log.DebugFormat("Looking for arx path to attach to art: {0}", location_to_find_arx);
             if (File.Exists(location_to_find_arx))
             {
-                string copy_to_hotfolder = string.Format(@"{0}\{1}", ConfigurationService.PrinterHotFolderPath, formatted_file_name);
+                string copy_to_hotfolder = string.Format(@"{0}\{1}", ConfigurationService.PrinterHotFolderPath, file_name);
                 log.DebugFormat("Copying ARX file to attach to art: {0}", copy_to_hotfolder);
                 if (!File.Exists(copy_to_hotfolder))
                 {
@@ -464,13 +463,13 @@ namespace Turbine_Printer
                 }
                 else
                 {
-                    log.DebugFormat("ARX file already copied to destination: {0}", formatted_file_name);
+                    log.DebugFormat("ARX file already copied to destination: {0}", file_name);
                     return false;
                 }
             }
             else
             {
-                log.DebugFormat("Could not find ARX file to attach to art: {0}", formatted_file_name);
+                log.DebugFormat("Could not find ARX file to attach to art: {0}", file_name);
                 return false;
             }
         }
